@@ -73,7 +73,7 @@ namespace KGnArbolServer
 
         public int ProgramLogin(object[] pDataIN, out object[] pDataOUT, out string pStError)
         {
-            Console.WriteLine("ProgramLogin({0})", Texto(pDataIN));
+            Console.WriteLine("ProgramLogin({0})", Texto((object)pDataIN));
             string usuario = pDataIN == null || pDataIN.Length == 0 ? "" : Texto(pDataIN[0]);
             sesionIniciada = usuario != "";
             pDataOUT = sesionIniciada ? new object[] { usuario } : new object[0];
