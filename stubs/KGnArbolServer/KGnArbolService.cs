@@ -26,47 +26,47 @@ namespace KGnArbolServer
 
         public object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData)
         {
-            RegistrarProveedor("AS_ApplyUpdates", ProviderName, ProviderName, Delta, MaxErrors, OwnerData);
+            RegistrarProveedor("AS_ApplyUpdates", ProviderName, Delta, MaxErrors, OwnerData);
             ErrorCount = Texto(Delta) == "" ? 1 : 0;
             return ErrorCount == 0 ? null : "AS_ApplyUpdates: el delta de " + ProviderName + " está vacío";
         }
 
         public object AS_GetRecords(string ProviderName, int Count, out int RecsOut, int Options, string CommandText, ref object[] Params, ref object OwnerData)
         {
-            RegistrarProveedor("AS_GetRecords", ProviderName, ProviderName, Count, Options, CommandText, Params, OwnerData);
+            RegistrarProveedor("AS_GetRecords", ProviderName, Count, Options, CommandText, Params, OwnerData);
             RecsOut = Params.Length;
             return Texto(ProviderName, CommandText, Params);
         }
 
         public object AS_DataRequest(string ProviderName, object[] Data)
         {
-            RegistrarProveedor("AS_DataRequest", ProviderName, ProviderName, Data);
+            RegistrarProveedor("AS_DataRequest", ProviderName, (object)Data);
             return Texto(ProviderName, Data);
         }
 
         public object AS_GetProviderNames()
         {
-            Registrar("AS_GetProviderNames", "*");
+            Registrar("AS_GetProviderNames");
             return string.Join(",", proveedores);
         }
 
         public object AS_GetParams(string ProviderName, ref object OwnerData)
         {
-            RegistrarProveedor("AS_GetParams", ProviderName, ProviderName, OwnerData);
+            RegistrarProveedor("AS_GetParams", ProviderName, OwnerData);
             OwnerData = Texto(ProviderName, OwnerData);
             return OwnerData;
         }
 
         public object AS_RowRequest(string ProviderName, object Row, int RequestType, ref object OwnerData)
         {
-            RegistrarProveedor("AS_RowRequest", ProviderName, ProviderName, Row, RequestType, OwnerData);
+            RegistrarProveedor("AS_RowRequest", ProviderName, Row, RequestType, OwnerData);
             OwnerData = Texto(ProviderName, OwnerData);
             return Texto(ProviderName, Row, RequestType);
         }
 
         public void AS_Execute(string ProviderName, string CommandText, ref object Params, ref object OwnerData)
         {
-            RegistrarProveedor("AS_Execute", ProviderName, ProviderName, CommandText, Params, OwnerData);
+            RegistrarProveedor("AS_Execute", ProviderName, CommandText, Params, OwnerData);
             Params = Texto(ProviderName, CommandText, Params);
             OwnerData = Texto(ProviderName, OwnerData);
         }
@@ -83,57 +83,58 @@ namespace KGnArbolServer
 
         public int Generic(object[] pDataIN, out object[] pDataOUT)
         {
-            Registrar("Generic", pDataIN, pDataIN);
+            Registrar("Generic", (object)pDataIN);
             pDataOUT = pDataIN;
             return pDataIN.Length;
         }
 
         public DateTime BuscarFechaServidor()
         {
-            Registrar("BuscarFechaServidor", "*");
+            Registrar("BuscarFechaServidor");
             return DateTime.Now;
         }
 
         public void ActualizarSalidas(string pStCodProg)
         {
-            Registrar("ActualizarSalidas", pStCodProg, pStCodProg);
+            Registrar("ActualizarSalidas", pStCodProg);
         }
 
         public void BuscarPathProgramaArreglo(object[] pArrPrograma, string pStParams, string pStTipUsua, string pStCodUsua, out object[] pDataOUT)
         {
-            Registrar("BuscarPathProgramaArreglo", pArrPrograma, pArrPrograma, pStParams, pStTipUsua, pStCodUsua);
+            Registrar("BuscarPathProgramaArreglo", pArrPrograma, pStParams, pStTipUsua, pStCodUsua);
             pDataOUT = pArrPrograma.Concat(new object[] { pStParams, pStTipUsua, pStCodUsua }).ToArray();
         }
 
         public int GenerarRMT(object[] pDataIN)
         {
-            Registrar("GenerarRMT", pDataIN, pDataIN);
+            Registrar("GenerarRMT", (object)pDataIN);
             return pDataIN.Length;
         }
 
         public void AsignaEmpresa(object[] pDataIN)
         {
-            Registrar("AsignaEmpresa", pDataIN, pDataIN);
+            Registrar("AsignaEmpresa", (object)pDataIN);
         }
 
         public int EjecutarSQL(object[] pDataIN, out object[] pDataOUT, out string pStError)
         {
-            Registrar("EjecutarSQL", pDataIN, pDataIN);
+            Registrar("EjecutarSQL", (object)pDataIN);
             bool vacia = Texto(pDataIN[0]) == "";
             pDataOUT = vacia ? new object[0] : pDataIN;
             pStError = vacia ? "EjecutarSQL: la sentencia está vacía" : "";
             return vacia ? 1 : 0;
         }
 
-        // Prints the call, then refuses it when the session has not logged in or the required value is empty.
-        private void Registrar(string operacion, object requerido, params object[] valores)
+        // Prints the call, then refuses it when the session has not logged in or its first value (the provider,
+        // program or input array) is empty.
+        private void Registrar(string operacion, params object[] valores)
         {
             Console.WriteLine("{0}({1})", operacion, Texto(valores));
             if (!sesionIniciada)
             {
                 throw new FaultException("Sesión no iniciada");
             }
-            if (requerido == null || requerido as string == "" || (requerido as object[])?.Length == 0)
+            if (valores.Length > 0 && (valores[0] == null || valores[0] as string == "" || (valores[0] as object[])?.Length == 0))
             {
                 throw new FaultException(operacion + ": falta el proveedor, el programa o los datos");
             }
@@ -141,7 +142,7 @@ namespace KGnArbolServer
 
         private void RegistrarProveedor(string operacion, string ProviderName, params object[] valores)
         {
-            Registrar(operacion, ProviderName, valores);
+            Registrar(operacion, new object[] { ProviderName }.Concat(valores).ToArray());
             if (!proveedores.Contains(ProviderName))
             {
                 proveedores.Add(ProviderName);
