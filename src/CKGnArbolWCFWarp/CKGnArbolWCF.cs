@@ -44,18 +44,10 @@ namespace KGnArbolBD
                     return oResult;
                 }
             }
-            catch (TimeoutException)
+            catch (TimeoutException tEx)
             {
                 InicializaServer();
-                object oResult = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                if (oResult == null)
-                {
-                    return DBNull.Value;
-                }
-                else
-                {
-                    return oResult;
-                }
+                throw new COMException(tEx.GetType().FullName + Message);
             }
             catch (Exception ex)
             {
@@ -279,13 +271,13 @@ namespace KGnArbolBD
             {
                 p_data_out = 0;
                 p_txtError = cEx.Message;
-                return 0;
+                return 1;
             }
             catch (TimeoutException tEx)
             {
                 p_data_out = 0;
                 p_txtError = tEx.Message;
-                return 0;
+                return 1;
             }
             catch (Exception ex)
             {
@@ -493,18 +485,10 @@ namespace KGnArbolBD
 
                 return iResult;
             }
-            catch (TimeoutException)
+            catch (TimeoutException tEx)
             {
                 InicializaServer();
-                object[] arrData = (object[])pDataIN;
-
-                object[] pDataOUTData;
-
-                int iResult = com.EjecutarSQL(arrData, out pDataOUTData, out pStError);
-
-                pDataOUT = pDataOUTData;
-
-                return iResult;
+                throw new COMException(tEx.GetType().FullName + "  " + Message);
             }
             catch (Exception ex)
             {

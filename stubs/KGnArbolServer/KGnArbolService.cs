@@ -19,7 +19,7 @@ namespace KGnArbolServer
         public static ServiceHost Abrir(int puerto)
         {
             ServiceHost host = new ServiceHost(typeof(KGnArbolService));
-            host.AddServiceEndpoint(typeof(IKGnArbolWCF), new NetTcpBinding(SecurityMode.None), "net.tcp://localhost:" + puerto + "/KGnArbolWCF");
+            host.AddServiceEndpoint(typeof(IKGnArbolWCF), new NetTcpBinding(SecurityMode.Transport), "net.tcp://localhost:" + puerto + "/KGnArbolWCF");
             host.Open();
             return host;
         }

@@ -44,6 +44,12 @@ namespace KGnArbolBD.Tests
             return arbol.ProgramLogin(new object[] { usuario }, out datos, out error);
         }
 
+        private void Reiniciar()
+        {
+            host.Close();
+            host = KGnArbolService.Abrir(puerto);
+        }
+
         private void Login()
         {
             object datos;
@@ -67,6 +73,17 @@ namespace KGnArbolBD.Tests
             string error;
             Assert.Equal(1, Login("", out datos, out error));
             Assert.Equal("ProgramLogin: falta el usuario", error);
+        }
+
+        [Fact]
+        public void ProgramLoginSinRespuestaDelServidorDevuelveUno()
+        {
+            Login();
+            Reiniciar();
+            object datos;
+            string error;
+            Assert.Equal(1, arbol.ProgramLogin(new object[] { "ADMIN" }, out datos, out error));
+            Assert.NotEmpty(error);
         }
 
         public static IEnumerable<object[]> Parametros()
@@ -170,26 +187,30 @@ namespace KGnArbolBD.Tests
 
         [Theory]
         [InlineData("AS_GetRecords")]
+        [InlineData("AS_ApplyUpdates")]
         [InlineData("EjecutarSQL")]
         public void UnaSesionPerdidaSeAbreDeNuevoConElMismoLogin(string llamada)
         {
             Login();
-            host.Close();
-            host = KGnArbolService.Abrir(puerto);
+            Reiniciar();
             object salida;
+            string error;
+            int recsOut;
+            object dueno = "";
             if (llamada == "AS_GetRecords")
             {
-                int recsOut;
-                object dueno = "";
                 object parametros = "01";
                 salida = Servidor.AS_GetRecords("dspEmpleados", -1, out recsOut, 0, "SELECT", ref parametros, ref dueno);
                 Assert.Equal("dspEmpleados|SELECT|[01]", salida);
             }
             else
             {
-                string error;
-                Assert.Equal(0, arbol.EjecutarSQL(new object[] { "SELECT 1" }, out salida, out error));
-                Assert.Equal(new object[] { "SELECT 1" }, (object[])salida);
+                // A call that changes data is not sent again after a timeout: it fails, and the next one runs on the new session.
+                Func<object> cambio = llamada == "EjecutarSQL"
+                    ? (Func<object>)(() => arbol.EjecutarSQL(new object[] { "UPDATE T SET A = 1" }, out salida, out error))
+                    : () => Servidor.AS_ApplyUpdates("dspEmpleados", Encoding.UTF8.GetBytes("delta"), -1, out recsOut, ref dueno);
+                Assert.EndsWith("por favor ingrese nuevamente", Assert.Throws<COMException>(() => cambio()).Message);
+                Assert.Equal(llamada == "EjecutarSQL" ? (object)0 : DBNull.Value, cambio());
             }
         }
 
