@@ -504,7 +504,7 @@ namespace KGnArbolBD
 
         private void InicializaServer()
         {
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_Servidor, g_Puerto);
             int iRes;
             iRes = this.ProgramLogin(g_data_in, out g_data_out, out g_Txterror);
             if (iRes == 1)
@@ -518,16 +518,16 @@ namespace KGnArbolBD
         private object g_data_in;
         private object g_data_out;
         private string g_Txterror;
-        private string g_valueA;
-        private string g_valueB;
+        private string g_Servidor;
+        private string g_Puerto;
         private String Message = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
 
-        public void Set_Appserver(String valueA, String valueB)
+        public void Set_Appserver(String pStServidor, String pStPuerto)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_Servidor = pStServidor;
+            g_Puerto = pStPuerto;
             IKGnArbolWCF channel = null;
-            channel = new ServiceWrapper<IKGnArbolWCF>(valueA, valueB).Channel;
+            channel = new ServiceWrapper<IKGnArbolWCF>(pStServidor, pStPuerto).Channel;
             com = channel;
         }
 
