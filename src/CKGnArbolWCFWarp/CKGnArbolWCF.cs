@@ -69,7 +69,7 @@ namespace KGnArbolBD
 
             object[] Parametros;
 
-            if (Params is object[] && !(Params is DBNull))
+            if (Params is object[])
             {
                 Parametros = (object[])Params;
             }
@@ -406,9 +406,7 @@ namespace KGnArbolBD
             {
                 object[] pDataINArreglo = (object[])pDataIN;
 
-                Int32 iResult = com.GenerarRMT(pDataINArreglo);
-
-                return iResult;
+                return com.GenerarRMT(pDataINArreglo);
             }
             catch (FaultException ex)
             {
@@ -505,8 +503,7 @@ namespace KGnArbolBD
         private void InicializaServer()
         {
             Set_Appserver(g_Servidor, g_Puerto);
-            int iRes;
-            iRes = this.ProgramLogin(g_data_in, out g_data_out, out g_Txterror);
+            int iRes = ProgramLogin(g_data_in, out g_data_out, out g_Txterror);
             if (iRes == 1)
             {
                 throw new COMException(g_Txterror);
@@ -526,9 +523,7 @@ namespace KGnArbolBD
         {
             g_Servidor = pStServidor;
             g_Puerto = pStPuerto;
-            IKGnArbolWCF channel = null;
-            channel = new ServiceWrapper<IKGnArbolWCF>(pStServidor, pStPuerto).Channel;
-            com = channel;
+            com = new ServiceWrapper<IKGnArbolWCF>(pStServidor, pStPuerto).Channel;
         }
 
         private void OnChannelFaulted(object sender, EventArgs e)
